@@ -58,13 +58,10 @@ namespace KWfNefirBD
             }
             catch (TimeoutException ex)
             {
+                // The server may have applied the delta already, so it is not sent again; the
+                // session is renewed for the next call.
                 InicializaServer();
-
-                Object ReturnApply = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (ReturnApply == null)
-                    return DBNull.Value;
-                else
-                    return ReturnApply;
+                throw new COMException(ex.GetType().FullName + Message);
             }
 
             catch (Exception ex)
@@ -541,15 +538,9 @@ namespace KWfNefirBD
             }
             catch (TimeoutException ex) //Tiempo excedido
             {
+                // The server may have run the SQL already, so it is not sent again.
                 InicializaServer();
-                object[] p_data_in2 = (Object[])pDataIN;
-
-                Object[] p_data_aux;
-                Int32 i = com.EjecutarSQL(p_data_in2, out p_data_aux, out pStError);
-                pDataOUT = p_data_aux;
-
-                return i;
-
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

@@ -60,9 +60,12 @@ namespace KWfNefirBD.Tests
                 propio.Reiniciar();
                 Assert.Equal(new object[] { "fila" }, LeerTodo(conectado, "T_RECONEXION"));
 
+                // Here the first call after a lost session times out: EjecutarSQL renews the session
+                // without running the SQL again, and the next call runs on it.
                 propio.Reiniciar();
                 Object pDataOUT;
                 string pStError;
+                Assert.Throws<COMException>(() => conectado.EjecutarSQL(new object[] { "SELECT 1" }, out pDataOUT, out pStError));
                 Assert.Equal(0, conectado.EjecutarSQL(new object[] { "SELECT 1" }, out pDataOUT, out pStError));
             }
         }

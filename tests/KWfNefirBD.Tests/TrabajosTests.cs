@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace KWfNefirBD.Tests
@@ -44,6 +45,10 @@ namespace KWfNefirBD.Tests
             Object filas = cliente.AS_GetRecords("T_REGISTROS", 2, out RecsOut, 0, null, ref Params, ref OwnerData);
             Assert.Equal(new object[] { Delta[0], Delta[1] }, filas);
             Assert.Equal(2, RecsOut);
+
+            // A delta whose answer times out may have been applied: it is not sent again.
+            string salida = Servidor.Lento("T_LENTO", conectado => Assert.Throws<COMException>(() => conectado.AS_ApplyUpdates("T_LENTO", Delta, 0, out ErrorCount, ref OwnerData)));
+            Assert.Single(Regex.Matches(salida, "AS_ApplyUpdates T_LENTO"));
         }
 
         [Fact]
@@ -140,6 +145,10 @@ namespace KWfNefirBD.Tests
             Assert.Equal(0, cliente.EjecutarSQL(new object[] { "SELECT 1" }, out pDataOUT, out pStError));
             Assert.Equal(new object[] { "SELECT 1" }, pDataOUT);
             Assert.Equal("", pStError);
+
+            // SQL whose answer times out may have run: it is not sent again.
+            string salida = Servidor.Lento("INSERT LENTO", conectado => Assert.Throws<COMException>(() => conectado.EjecutarSQL(new object[] { "INSERT LENTO" }, out pDataOUT, out pStError)));
+            Assert.Single(Regex.Matches(salida, "INSERT LENTO"));
         }
 
         [Fact]
