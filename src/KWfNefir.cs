@@ -274,8 +274,10 @@ namespace KWfNefirBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Each call replaces the channel without closing the previous one, and the new channel
-            // has no login until ProgramLogin runs.
+            // Each call aborts the previous channel and replaces it, and the new channel has no
+            // login until ProgramLogin runs.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new KactusDiscovery.ServiceWrapper<IKWfNefirWCF>(valueA, valueB).Channel;
         }
 
@@ -286,8 +288,8 @@ namespace KWfNefirBD
             Set_Appserver(g_valueA, g_valueB);
             // A login result of 1 is treated as failure here, so the caller sees the service's
             // error text instead of a retried result. A CommunicationException or TimeoutException
-            // during this login returns 0 from ProgramLogin, which this check lets through.
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            // during this login returns 0 from ProgramLogin with its message, which fails too.
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || !String.IsNullOrEmpty(g_Txterror))
             {
                 throw new COMException(g_Txterror);
             }
