@@ -44,7 +44,7 @@ namespace KWfNefirBD
                 throw new COMException(ex.Message);
 
             }
-            catch (CommunicationException Rex)
+            catch (CommunicationException)
             {
                 // Reconnect and log in again, then repeat the call once. A second failure is not
                 // caught here and leaves this method as a raw WCF exception, not a COMException.
@@ -100,7 +100,7 @@ namespace KWfNefirBD
                 throw new COMException(ex.Message);
 
             }
-            catch (CommunicationException Rex)
+            catch (CommunicationException)
             {
                 InicializaServer();
 
@@ -109,7 +109,7 @@ namespace KWfNefirBD
                 Params = "";
                 return retorno;
             }
-            catch (TimeoutException ex)
+            catch (TimeoutException)
             {
                 InicializaServer();
 
@@ -142,7 +142,7 @@ namespace KWfNefirBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException Rex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_DataRequest(ProviderName, Vpars);
@@ -169,7 +169,7 @@ namespace KWfNefirBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException Flex)
+            catch (CommunicationException)
             {
                 // Reconnect and retry once; a second failure propagates without conversion.
                 InicializaServer();
@@ -196,7 +196,7 @@ namespace KWfNefirBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException Flex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetParams(ProviderName, ref OwnerData);
@@ -222,7 +222,7 @@ namespace KWfNefirBD
                 {
                     throw new COMException(ex.Message);
                 }
-            catch (CommunicationException Flex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
@@ -524,7 +524,7 @@ namespace KWfNefirBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException Rex)
+            catch (CommunicationException)
             {
                 // The input is cast again because the copy from the try block is out of scope
                 // here. The retry runs the SQL a second time on the new session.
