@@ -12,7 +12,7 @@ namespace KWfNefirBD
     [ComVisible(true), GuidAttribute("2BA57FCF-7818-4230-B59D-7BE6D96A8606")]
     public interface IServerGateway
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
 
         int ProgramLogin(Object p_data_in, out Object p_data_out, out string p_txtError);
 

@@ -16,8 +16,8 @@ namespace KWfNefirBD
 		private Object g_data_in = null;
         private Object g_data_out = null;
         private String g_Txterror = null;
-        private String g_valueA = null;
-        private String g_valueB = null;
+        private String g_host = null;
+        private String g_port = null;
 
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
@@ -270,22 +270,22 @@ namespace KWfNefirBD
         #endregion
 
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             // Each call aborts the previous channel and replaces it, and the new channel has no
             // login until ProgramLogin runs.
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new KactusDiscovery.ServiceWrapper<IKWfNefirWCF>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<IKWfNefirWCF>(host, port).Channel;
         }
 
         private void InicializaServer()
         {
             // Rebuilds the channel with the endpoint values from the last Set_Appserver call; both
             // must have been set before any reconnect can work.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // A login result of 1 is treated as failure here, so the caller sees the service's
             // error text instead of a retried result. A CommunicationException or TimeoutException
             // during this login returns 0 from ProgramLogin with its message, which fails too.

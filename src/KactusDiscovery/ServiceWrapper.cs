@@ -4,17 +4,16 @@ using System.ServiceModel;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Opens a session channel to the application server's service T: valueA is the server's host
-    /// name, valueB its port, and the service listens at net.tcp://valueA:valueB/ followed by the
-    /// contract's name without its leading I.
+    /// Opens a session channel to the application server's service T, which listens at
+    /// net.tcp://host:port/ followed by the contract's name without its leading I.
     /// </summary>
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
-            string address = "net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name.Substring(1);
+            string address = "net.tcp://" + host + ":" + port + "/" + typeof(T).Name.Substring(1);
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress(address));
             KnownTypesOperationBehavior.Apply(factory.Endpoint.Contract);
             Channel = factory.CreateChannel();
