@@ -82,7 +82,7 @@ namespace KWfNefirBD
             if (Params is System.DBNull)
                 Params = "";
             object[] oPar;
-            if (Params is object[] && !(Params is System.DBNull))
+            if (Params is object[])
                 oPar = (object[])Params;
             else oPar = new Object[] { Params };
 
